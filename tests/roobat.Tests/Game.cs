@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
 using roobat;
+using RoobatTestArbres;
 using Silverlight;
 using Xunit;
 
@@ -26,6 +28,21 @@ namespace roobat.Tests
             Console.SetError(TextWriter.Synchronized(Error));
             Host.Start(new App());
             return (MainPage)Application.Current.RootVisual;
+        }
+
+        public static Map WorldOf(MainPage page)
+        {
+            return (Map)typeof(MainPage).GetField("world", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+        }
+
+        public static void WaitFor(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Thread.Sleep(20);
+            }
         }
 
         /// <summary>
