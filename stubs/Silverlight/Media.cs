@@ -52,7 +52,10 @@ namespace System.Windows.Media.Animation
         /// <summary>
         /// The values this timeline sets, each at its time from Begin.
         /// </summary>
-        internal abstract IEnumerable<KeyValuePair<TimeSpan, object>> Steps();
+        internal virtual IEnumerable<KeyValuePair<TimeSpan, object>> Steps()
+        {
+            yield break;
+        }
     }
 
     public class DoubleAnimation : Timeline
@@ -113,11 +116,6 @@ namespace System.Windows.Media.Animation
         public static void SetTargetProperty(Timeline element, string path)
         {
             element.TargetProperty = path;
-        }
-
-        internal override IEnumerable<KeyValuePair<TimeSpan, object>> Steps()
-        {
-            yield break;
         }
 
         /// <summary>
