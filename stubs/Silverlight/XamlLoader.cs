@@ -46,11 +46,16 @@ namespace System.Windows
             }
             else
             {
-                type = Namespaces.Select(n => typeof(XamlLoader).Assembly.GetType(n + "." + e.Name.LocalName)).First(t => t != null);
+                type = StandInType(e.Name.LocalName);
             }
             object obj = Activator.CreateInstance(type);
             Fill(obj, e, component, scope);
             return obj;
+        }
+
+        private static Type StandInType(string name)
+        {
+            return Namespaces.Select(n => typeof(XamlLoader).Assembly.GetType(n + "." + name)).FirstOrDefault(t => t != null);
         }
 
         private static void Fill(object obj, XElement e, object component, Dictionary<string, object> scope)
@@ -75,7 +80,7 @@ namespace System.Windows
                 else if (dot > 0)
                 {
                     // An attached value such as Canvas.Left, set through the owner's static Set method.
-                    Type owner = Namespaces.Select(n => typeof(XamlLoader).Assembly.GetType(n + "." + name.Substring(0, dot))).FirstOrDefault(t => t != null);
+                    Type owner = StandInType(name.Substring(0, dot));
                     MethodInfo set = owner == null ? null : owner.GetMethod("Set" + name.Substring(dot + 1));
                     if (set != null)
                     {
