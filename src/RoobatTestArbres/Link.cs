@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Threading;
 
 namespace RoobatTestArbres
@@ -7,7 +8,7 @@ namespace RoobatTestArbres
     {
         private Personnage next;
         private int duration;
-        private DispatcherTimer timer;
+        private List<DispatcherTimer> timers = new List<DispatcherTimer>();
 
         public Personnage Next
         {
@@ -36,11 +37,11 @@ namespace RoobatTestArbres
 
         public void Stop()
         {
-            if (timer != null)
+            foreach (DispatcherTimer timer in timers)
             {
                 timer.Stop();
-                timer = null;
             }
+            timers.Clear();
             // Stop propagates down the chain even when this link's timer has not started.
             next.Stop();
         }
@@ -48,7 +49,8 @@ namespace RoobatTestArbres
         public void Execute()
         {
             // A fresh timer per run; timer_Tick stops it so each link fires only once per Execute.
-            timer = new DispatcherTimer();
+            DispatcherTimer timer = new DispatcherTimer();
+            timers.Add(timer);
             timer.Interval = new TimeSpan(0, 0, 0, 0, duration);
             timer.Tick += new EventHandler(timer_Tick);
             timer.Start();
@@ -56,11 +58,9 @@ namespace RoobatTestArbres
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            if (timer != null)
-            {
-                timer.Stop();
-                timer = null;
-            }
+            DispatcherTimer timer = (DispatcherTimer)sender;
+            timer.Stop();
+            timers.Remove(timer);
             next.Execute();
         }
 

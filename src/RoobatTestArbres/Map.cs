@@ -84,13 +84,17 @@ namespace RoobatTestArbres
             personnages = new List<Personnage>();
             Dictionary<int, Personnage> pers = new Dictionary<int, Personnage>();
 
-            // Character lines read "key;x;y;type"; a repeated key overwrites the earlier entry,
-            // and a non-numeric field throws out of this build thread.
+            // Character lines read "key;x;y;type"; blank lines are skipped, a repeated key overwrites
+            // the earlier entry, and a non-numeric field throws out of this build thread.
             while (l < lines.Length && !lines[l].Contains("#") && lines.Length != 0)
             {
-                int[] tmp = IntParseMulti(lines[l++]);
+                if (lines[l].Length != 0)
+                {
+                    int[] tmp = IntParseMulti(lines[l]);
 
-                pers[tmp[0]] = new Personnage(this, tmp[1], tmp[2], tmp[3]);
+                    pers[tmp[0]] = new Personnage(this, tmp[1], tmp[2], tmp[3]);
+                }
+                l++;
             }
 
             foreach (Personnage p in pers.Values)

@@ -568,8 +568,8 @@ namespace roobat
 
     protected void UseMedia(MediaElement media, int x, int y)
     {
-        // Volume rises with the row index y. Row 0 gives 0.4 and row 1 gives 0.9.
-        media.Volume = 0.4+0.5 * y;
+        // Volume rises with the row index y, from 0.4 in row 0 to 1 in row 3.
+        media.Volume = 0.4+0.2 * y;
         // Balance runs from -0.5 in column 0 to 0.5 in column 5, in steps of 0.2. Column 3, for
         // example, gives 0.1.
         media.Balance = -0.5 + 0.2 * x;

@@ -75,7 +75,7 @@ namespace roobat.Tests
                 foreach (Match figure in Regex.Matches(shown, @"^(GameHoles\.\d+)\.(Good|Bad|Bonus)$", RegexOptions.Multiline))
                 {
                     int hole = int.Parse(figure.Value.Split('.')[1]);
-                    string sound = string.Format(CultureInfo.InvariantCulture, "play Out{0}\\d volume {1:0.##} balance {2:0.##}\n", figure.Groups[2].Value, 0.4 + 0.5 * (hole / 6), -0.5 + 0.2 * (hole % 6));
+                    string sound = string.Format(CultureInfo.InvariantCulture, "play Out{0}\\d volume {1:0.##} balance {2:0.##}\n", figure.Groups[2].Value, 0.4 + 0.2 * (hole / 6), -0.5 + 0.2 * (hole % 6));
                     Assert.Matches(sound, Game.Out.ToString());
                     Assert.Equal(string.Empty, Host.Command("click " + figure.Value));
                     Assert.DoesNotContain(figure.Value + "\n", Host.Command("show"));

@@ -18,14 +18,16 @@ namespace roobat.Tests
             return world;
         }
 
-        [Fact]
-        public void MapFromTextIsReadyAndStartsAtFigureZero()
+        [Theory]
+        [InlineData(TwoFigures)]
+        [InlineData("7\n6\n4\n#\n0;0;0;0\n\n1;1;0;1\n#\n0;1;500\n")]
+        public void MapFromTextIsReadyAndStartsAtFigureZero(string text)
         {
             MainPage page = Game.Start();
             bool? ready = null;
             Map world = Game.WorldOf(page);
             world.Ready += delegate(bool r) { ready = r; };
-            Build(page, TwoFigures);
+            Build(page, text);
             Game.WaitFor(() => ready != null, 5000);
             Assert.True(ready);
             Game.WaitFor(() => Game.Out.ToString().Contains("play OutGood1 volume 0.4 balance -0.5\n"), 5000);
@@ -55,10 +57,10 @@ namespace roobat.Tests
                 hole.Add(new Personnage(world, 1, 2, Personnage.TypeGood));
                 hole.Add(new Personnage(world, 1, 2, Personnage.TypeBad));
             });
-            Assert.Equal("play OutGood1 volume 1.4 balance -0.3\n", Game.Out.ToString());
+            Assert.Equal("play OutGood1 volume 0.8 balance -0.3\n", Game.Out.ToString());
 
             Game.OnUi(hole.Next);
-            Assert.Contains("play OutBad1 volume 1.4 balance -0.3\n", Game.Out.ToString());
+            Assert.Contains("play OutBad1 volume 0.8 balance -0.3\n", Game.Out.ToString());
         }
 
         [Fact]
@@ -86,6 +88,31 @@ namespace roobat.Tests
             Assert.Contains("play OutBonus1 volume 0.4 balance -0.5\n", Game.Out.ToString());
             Thread.Sleep(800);
             Assert.DoesNotContain("balance -0.3", Game.Out.ToString());
+
+            // Figure 3 follows both 1 and 2, so its link to 4 runs twice; Stop halts both runs.
+            page = Game.Start();
+            world = Build(page, "7\n6\n4\n#\n0;0;0;0\n1;1;0;0\n2;2;0;0\n3;3;0;0\n4;4;0;1\n#\n0;1;100\n0;2;100\n1;3;100\n2;3;100\n3;4;300\n");
+            Game.WaitFor(() => Game.Out.ToString().Contains("balance -0.5\n"), 5000);
+            Game.OnUi(delegate { world.SetFinished(0, 0); });
+            Game.WaitFor(() => Game.Out.ToString().Contains("balance -0.3\n") && Game.Out.ToString().Contains("balance -0.1\n"), 5000);
+            Game.OnUi(delegate
+            {
+                world.SetFinished(1, 0);
+                world.SetFinished(2, 0);
+            });
+            Game.WaitFor(() => Game.Out.ToString().Contains("balance 0.1\n"), 5000);
+            Thread.Sleep(200);
+            Game.OnUi(delegate
+            {
+                world.SetFinished(3, 0);
+                world.SetFinished(3, 0);
+            });
+            Game.WaitFor(() => Game.Out.ToString().Contains("play OutBad"), 5000);
+            Thread.Sleep(400);
+            Game.OnUi(world.Stop);
+            int played = Game.Out.ToString().Length;
+            Thread.Sleep(800);
+            Assert.Equal(played, Game.Out.ToString().Length);
         }
 
         [Fact]
