@@ -15,7 +15,7 @@ namespace RoobatTestArbres
     {
         public const int TypeGood=0;
         public const int TypeBad=1;
-        public const int TypeBouns=2;
+        public const int TypeBonus=2;
         private List<Link> nexts;// descendants
         private Map world;
         private int hx;

@@ -83,7 +83,7 @@ namespace roobat.Tests
                 world.SetFinished(0, 0);
                 world.PutIntoHole(new Personnage(world, 0, 0, Personnage.TypeBad), 0, 0);
                 world.Stop();
-                world.PutIntoHole(new Personnage(world, 0, 0, Personnage.TypeBouns), 0, 0);
+                world.PutIntoHole(new Personnage(world, 0, 0, Personnage.TypeBonus), 0, 0);
             });
             Assert.Contains("play OutBonus1 volume 0.4 balance -0.5\n", Game.Out.ToString());
             Thread.Sleep(800);
@@ -122,7 +122,7 @@ namespace roobat.Tests
             Personnage first = new Personnage(world, 0, 0, Personnage.TypeGood);
             Personnage bad = new Personnage(world, 0, 0, Personnage.TypeBad);
             first.Add(bad, 100);
-            first.Add(new Personnage(world, 0, 0, Personnage.TypeBouns), 700);
+            first.Add(new Personnage(world, 0, 0, Personnage.TypeBonus), 700);
             bad.Add(new Personnage(world, 0, 0, Personnage.TypeGood), 500);
 
             Assert.Equal(600, first.Min());
