@@ -245,10 +245,10 @@ namespace RoobatTestArbres
         protected int getType(int rd)
         {
             if (rd >= 9)
-                return 2;
+                return Personnage.TypeBonus;
             if (rd >= 7)
-                return 1;
-            return 0;
+                return Personnage.TypeBad;
+            return Personnage.TypeGood;
         }
 
         public static int getIn(int val, int min, int max)

@@ -401,17 +401,17 @@ namespace roobat
     /// </summary>
     public void State(int x, int y, int type)
     {
-        if (type == 1)//bad
+        if (type == Personnage.TypeBad)
         {
             holes[x,y].PlayBad();
             PlayBadOut(x, y);
         }
-        else if (type == 2) //bonus
+        else if (type == Personnage.TypeBonus)
         {
             holes[x,y].PlayBonus();
             PlayBonusOut(x, y);
         }
-        else if (type == 0)//good
+        else if (type == Personnage.TypeGood)
         {
             holes[x,y].PlayGood();
             PlayGoodOut(x, y);
