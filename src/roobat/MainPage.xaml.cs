@@ -242,10 +242,9 @@ namespace roobat
 
     void timer_Tick(object sender, EventArgs e)
     {
-        System.Windows.Threading.DispatcherTimer DTimer = (System.Windows.Threading.DispatcherTimer)sender;
         // Stopping the timer makes the round end only once. The frame handler is removed so the
         // shown time and score freeze before the summary.
-        DTimer.Stop();
+        ((System.Windows.Threading.DispatcherTimer)sender).Stop();
         CompositionTarget.Rendering -= CompositionTarget_Rendering;
         world.Stop();
         HideGame.Begin();
@@ -328,14 +327,14 @@ namespace roobat
         // 6, so child 7 lands at (1, 1). Every child must be a GraphicHole, or the cast throws.
         // More than 24 children would index outside holes.
         int i = 0;
-        foreach (FrameworkElement hole in this.GameHoles.Children)
+        foreach (GraphicHole hole in this.GameHoles.Children)
         {
-            ((GraphicHole)hole).setPosition(i % 6, i / 6);
-            holes[i % 6, i / 6] = (GraphicHole)hole;
-            ((GraphicHole)hole).NoticeBadClick += new GraphicHole.BadClickHandle(MainPage_NoticeBadClick);
-            ((GraphicHole)hole).NoticeBonusClick += new GraphicHole.BonusClickHandle(MainPage_NoticeBonusClick);
-            ((GraphicHole)hole).NoticeGoodClick += new GraphicHole.GoodClickHandle(MainPage_NoticeGoodClick);
-            ((GraphicHole)hole).NoticeFree += new GraphicHole.FreeHoleHandle(MainPage_NoticeFree);
+            hole.setPosition(i % 6, i / 6);
+            holes[i % 6, i / 6] = hole;
+            hole.NoticeBadClick += new GraphicHole.BadClickHandle(MainPage_NoticeBadClick);
+            hole.NoticeBonusClick += new GraphicHole.BonusClickHandle(MainPage_NoticeBonusClick);
+            hole.NoticeGoodClick += new GraphicHole.GoodClickHandle(MainPage_NoticeGoodClick);
+            hole.NoticeFree += new GraphicHole.FreeHoleHandle(MainPage_NoticeFree);
             i++;
 
         }
@@ -384,10 +383,10 @@ namespace roobat
 
        // Counters are zeroed and every hole is reset before each round, so no state carries over
        // from the last one.
-       foreach (FrameworkElement hole in this.GameHoles.Children)
+       foreach (GraphicHole hole in this.GameHoles.Children)
         {
            
-            ((GraphicHole)hole).reset();
+            hole.reset();
             
 
 
