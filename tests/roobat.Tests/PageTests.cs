@@ -10,7 +10,7 @@ using Xunit;
 
 namespace roobat.Tests
 {
-    public class JobTests
+    public class PageTests
     {
         [Fact]
         public void StartShowsTheStartScreen()
